@@ -20,8 +20,8 @@ public class RunSceneControllerScript : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // The run only starts in RUN mode, and Invoke delays the start by startTimer seconds.
-        if (StartArguments.Instance.mode == StartArguments.StartMode.RUN)
+        // The run only starts in RANDOM mode, and Invoke delays the start by startTimer seconds.
+        if (StartArguments.Instance.mode == StartArguments.StartMode.RANDOM)
         {
             Invoke("StartRun",startTimer);
         }
