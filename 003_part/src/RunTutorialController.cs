@@ -245,15 +245,15 @@ public class RunTutorialController : MonoBehaviour
             this.BouncePackage(obj);
         };
         
+        // Trigger Run Start
+        newRun.Start();
+        
         //Status Display
         startTime = Time.realtimeSinceStartup; 
         statusScript.Clear();
         statusScript.ShowISPInfo();
         statusScript.ShowExternalIP();
         statusScript.ShowCurrentNatInfo();
-        
-        // Trigger Run Start
-        newRun.Start();
     }
     
     // Bounces a package from its currently assigned tube
