@@ -21,7 +21,7 @@ namespace UnityEngine
         private static int frame;
         private static int sceneToLoad = -1;
         private static Dictionary<int, Action> scenes = new Dictionary<int, Action>();
-        private static List<Object> toDestroy = new List<Object>();
+        private static List<GameObject> toDestroy = new List<GameObject>();
         private static List<Routine> routines = new List<Routine>();
         private static List<Timer> timers = new List<Timer>();
         private static HashSet<(Collider, Rigidbody)> inside = new HashSet<(Collider, Rigidbody)>();
@@ -102,18 +102,7 @@ namespace UnityEngine
 
         private static void EndFrame()
         {
-            foreach (Object o in toDestroy.ToList())
-            {
-                if (o is GameObject go)
-                {
-                    Remove(go);
-                }
-                else if (o is Component c)
-                {
-                    Disable(c);
-                    c.gameObject.components.Remove(c);
-                }
-            }
+            toDestroy.ToList().ForEach(Remove);
             toDestroy.Clear();
             if (sceneToLoad >= 0)
             {
@@ -192,7 +181,7 @@ namespace UnityEngine
 
         internal static void LoadScene(int buildIndex) => sceneToLoad = buildIndex;
 
-        internal static void Destroy(Object obj) => toDestroy.Add(obj);
+        internal static void Destroy(GameObject obj) => toDestroy.Add(obj);
 
         private static void Remove(GameObject root)
         {

@@ -16,7 +16,8 @@ namespace UnityEngine
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, position, rotation);
 
-        public static void Destroy(Object obj) => Engine.Destroy(obj);
+        // The scripts destroy whole objects only.
+        public static void Destroy(Object obj) => Engine.Destroy((GameObject)obj);
 
         public static void DontDestroyOnLoad(Object target) => ((GameObject)target).persistent = true;
 

@@ -73,8 +73,12 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
+            if (direction.magnitude == 0)
+            {
+                return false;
+            }
             float nearest = Engine.Live<Collider>()
-                .Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0 && direction.magnitude > 0)
+                .Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0)
                 .Select(c => c.Cast(origin, direction.normalized))
                 .Where(d => d <= maxDistance)
                 .DefaultIfEmpty(float.NaN).Min();
