@@ -174,10 +174,8 @@ namespace UnityEngine
             r.resumeAt = time + (r.steps.Current is WaitForSeconds w ? w.seconds : FrameTime);
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeatRate)
-        {
+        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeatRate) =>
             timers.Add(new Timer { owner = owner, method = method, dueAt = time + delay, repeatRate = repeatRate });
-        }
 
         internal static void LoadScene(int buildIndex) => sceneToLoad = buildIndex;
 
@@ -301,10 +299,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Show(string line)
-        {
-            Out.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0,7:F2}] {1}", time, line));
-        }
+        internal static void Show(string line) => Out.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0,7:F2}] {1}", time, line));
 
         internal static void Show(GameObject go, string what) => Show(Path(go) + ": " + what);
 

@@ -77,12 +77,13 @@ namespace UnityEngine
             {
                 return false;
             }
+            Vector3 ray = direction.normalized;
             float nearest = Engine.Live<Collider>()
                 .Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0)
-                .Select(c => c.Cast(origin, direction.normalized))
+                .Select(c => c.Cast(origin, ray))
                 .Where(d => d <= maxDistance)
                 .DefaultIfEmpty(float.NaN).Min();
-            hitInfo.point = origin + direction.normalized * nearest;
+            hitInfo.point = origin + ray * nearest;
             return !float.IsNaN(nearest);
         }
     }
