@@ -99,7 +99,13 @@ public class JobTests
         Assert.Null(Run.CurrentRun);
         Play.Act("wait 0.2");
         Assert.Equal("1/21", Play.Find<Study01Script>().progressText.text);
+        Package first = Run.CurrentRun.CurrentPackage;
+        string packet = ";" + IpUtils.ConvertAdressToString(first.Source) + ";" + IpUtils.ConvertAdressToString(first.Destination);
+        int right = Play.RightTube(first), wrong = right % 5 + 1;
+        string rightTube = ";" + IpUtils.ConvertUIntToString(Run.CurrentRun.Tubes[right - 1].IpAdress);
+        string wrongTube = ";" + IpUtils.ConvertUIntToString(Run.CurrentRun.Tubes[wrong - 1].IpAdress);
 
+        Play.Act("miss", "throw " + wrong);
         for (int i = 0; i < 21; i++)
         {
             Play.ThrowRight();
@@ -108,7 +114,12 @@ public class JobTests
         Assert.Contains("Fortschritt: \"21/21\"", Play.Screen);
         Assert.StartsWith("Internetgeschwindigkeit", Play.Find<StatusScript>().MessageText.text);
         Assert.Equal("", Play.Find<Study01Script>().progressText.text);
-        Assert.Contains(new DirectoryInfo("Temp").GetFiles("Run-*.txt"), f => f.LastWriteTime >= start);
+        FileInfo log = Assert.Single(new DirectoryInfo("Temp").GetFiles("Run-*.txt"), f => f.LastWriteTime >= start);
+        string[] lines = File.ReadAllLines(log.FullName).Select(l => l.Substring(l.IndexOf(';'))).ToArray();
+        Assert.Equal(new[] { ";Run Started",
+            ";Package Gripped" + packet, ";Package Thrown" + packet, ";Package Respawn" + packet,
+            ";Package Gripped" + packet, ";Package Thrown" + packet, ";Wrong Direct" + packet + wrongTube,
+            ";Package Gripped" + packet, ";Package Thrown" + packet, ";Correct Direct" + packet + rightTube }, lines.Take(10));
     }
 
     [Fact]

@@ -148,8 +148,18 @@ public class Study01Script : MonoBehaviour
     }
     
     // Handler for events of the Study
-    // The old tracking of these events was removed
+    // Adds one line per event to the Log: time;type;source;destination;tube
     private void HandleRunEvent(object sender, RunEventArgs e){
+        string line = Time.realtimeSinceStartup + ";" + e.Type;
+        if (e.Package is Package p)
+        {
+            line += ";" + IpUtils.ConvertAdressToString(p.Source) + ";" + IpUtils.ConvertAdressToString(p.Destination);
+        }
+        if (e.Tube is Tube t)
+        {
+            line += ";" + IpUtils.ConvertUIntToString(t.IpAdress);
+        }
+        Log.Add(line);
     }
     
     // Handler for the #run end# event
