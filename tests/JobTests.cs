@@ -41,6 +41,7 @@ public class JobTests
 
         Assert.Contains("Status/Meldung: \"Internetgeschwindigkeit:  | ", Play.Screen);
         Assert.Equal(0u, Run.CurrentRun.Player.Score);
+        Assert.Equal(5, NatTable.Entries.Count);
         Play.Act("wait 5");
         Assert.EndsWith("scene 0 loaded", Play.Screen.Trim().Split('\n').Last(l => l.Contains("scene")));
     }
@@ -83,7 +84,7 @@ public class JobTests
         Assert.Equal("", status.NatText.text);
         Play.ThrowRight();
         Assert.Equal("Externe IP: 203.0.113.72", status.ExternalAdressText.text);
-        Assert.StartsWith("NAT-Tabelle:", status.NatText.text);
+        Assert.Equal("NAT-Tabelle:\n" + Run.CurrentRun.Packages[1].Source.getStrAdressWithPort() + " <-> 203.0.113.72:6000", status.NatText.text);
         Play.ThrowRight();
 
         Assert.Equal("Gut gemacht!", status.MessageText.text);

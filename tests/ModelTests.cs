@@ -111,12 +111,10 @@ public class ModelTests
             Tube right = run.Tubes[Play.RightTube(p) - 1];
             run.Tubes.First(t => t != right).HandlePackage(p);
             Assert.Equal(0u, run.Player.Score);
-            int shown = NatTable.CurrentEntries.Count;
             right.HandlePackage(p);
             if (right == run.Tubes.Last())
             {
-                Assert.Equal(shown + 1, NatTable.CurrentEntries.Count);
-                Assert.Same(p.Source, NatTable.CurrentEntries.Last().InternalAdress);
+                Assert.Single(NatTable.CurrentEntries, m => m.InternalAdress == p.Source);
             }
         }
 

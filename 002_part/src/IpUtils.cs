@@ -16,6 +16,9 @@ public static class IpUtils
     public static UInt32 WAN = getUInt32FromIPAdress("203.0.113.1");
 
     public static UInt32 EXT = getUInt32FromIPAdress("203.0.113.72");
+
+    // One generator for all calls, so calls made close together still get different results.
+    static System.Random random = new System.Random();
     
     public static uint createInternalIPAdress()
     {
@@ -43,9 +46,7 @@ public static class IpUtils
 
     public static Adress generateRandomExternalAdress()
     {
-        // A fresh Random per call; calls made close together can get the same seed and the same
-        // result.
-        System.Random r = new System.Random();
+        System.Random r = random;
         
         uint EXadress = generateRandomExternalIP();
 
@@ -57,7 +58,7 @@ public static class IpUtils
 
     public static uint generateRandomExternalIP()
     {
-        System.Random r = new System.Random();
+        System.Random r = random;
         //create gateway
         List<string> adresses = new List<string>();
         adresses.Add("172.217.20.109");

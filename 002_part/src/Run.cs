@@ -30,7 +30,7 @@ public class Run
 
 	public Run(int speed, int tubeCount,  int packageTripleCount, Player p)
 	{
-		Player = new Player() { Name = "Player", Score = 0 };
+		Player = p ?? new Player() { Name = "Player", Score = 0 };
 		ExternalAdress = IpUtils.EXT;
 
         // Matches CreatePackages, which makes three packets per triple.
@@ -111,9 +111,10 @@ public class Run
             if (NatTable.Entries.Any(o => o.InternalAdress.Equals(package.Source)))
             {
                 var enr = NatTable.Entries.First(o => o.InternalAdress.Equals(package.Source));
-                // Appends to the list shared with Entries, so a mapping can be present more than
-                // once.
-                NatTable.CurrentEntries.Add(enr);
+                // CurrentEntries may be the list shared with Entries, so a mapping already there is
+                // not added again.
+                if (!NatTable.CurrentEntries.Contains(enr))
+                    NatTable.CurrentEntries.Add(enr);
             }
         }
 		CorrectPackagePlacement?.Invoke(sender, e);

@@ -67,6 +67,8 @@ public class InteractiveTutorialControllerScript : MonoBehaviour
         run.Packages[2] = new Package(false, a2);
 
         NatTable.Entries = NatTable.GenerateTableEntries(run.Packages, run.Tubes, run.ExternalAdress);
+        // The panel shows only the mappings that this run's outgoing packets reveal.
+        NatTable.CurrentEntries = new List<NatTableEntry>();
         return run;
     }
 

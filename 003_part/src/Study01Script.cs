@@ -270,6 +270,8 @@ public class Study01Script : MonoBehaviour
         
         //configure NatBackend
         NatTable.Entries = NatTable.GenerateTableEntries(run.Packages, run.Tubes, run.ExternalAdress);
+        // The panel shows only the mappings that this run's outgoing packets reveal.
+        NatTable.CurrentEntries = new List<NatTableEntry>();
         return run;
     }
 }
