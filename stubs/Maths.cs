@@ -126,6 +126,17 @@ namespace UnityEngine
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Abs(float f) => Math.Abs(f);
         public static float Max(float a, float b) => Math.Max(a, b);
+
+        // The shortest turn from current to target, in degrees from -180 to 180.
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360;
+            if (delta < 0)
+            {
+                delta += 360;
+            }
+            return delta > 180 ? delta - 360 : delta;
+        }
     }
 
     public static class Random

@@ -44,13 +44,16 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int frequency;
-        private float[] samples;
+        private float[] data;
+
+        // The clip's length in samples
+        public int samples => data.Length;
 
         // A clip of mono samples, made by the host.
         public AudioClip(string name, float[] samples, int frequency)
         {
             this.name = name;
-            this.samples = samples;
+            this.data = samples;
             this.frequency = frequency;
         }
 
@@ -58,7 +61,7 @@ namespace UnityEngine
         {
             for (int i = 0; i < data.Length; i++)
             {
-                data[i] = offsetSamples + i < samples.Length ? samples[offsetSamples + i] : 0;
+                data[i] = offsetSamples + i < this.data.Length ? this.data[offsetSamples + i] : 0;
             }
             return true;
         }
@@ -69,8 +72,11 @@ namespace UnityEngine
         public AudioClip clip;
         [NonSerialized] private float playedAt = -1;
 
-        // The play position, in samples since Play.
-        public int timeSamples => playedAt < 0 || clip == null ? 0 : (int)((Time.time - playedAt) * clip.frequency);
+        // A clip plays once, from Play to its end.
+        public bool isPlaying => playedAt >= 0 && clip != null && (Time.time - playedAt) * clip.frequency < clip.samples;
+
+        // The play position, in samples since Play; back at 0 when the clip has ended.
+        public int timeSamples => isPlaying ? (int)((Time.time - playedAt) * clip.frequency) : 0;
 
         public void Play()
         {

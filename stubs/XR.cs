@@ -70,9 +70,23 @@ namespace UnityEngine.InputSystem
     public class InputAction
     {
         public string name;
-        // Set by the host.
-        public bool pressed;
         private bool enabled;
+        private bool down;
+        private float pressedAt = -1;
+
+        // Set by the host; a press is seen in the frame it begins.
+        public bool pressed
+        {
+            get => down;
+            set
+            {
+                if (value && !down)
+                {
+                    pressedAt = Time.time;
+                }
+                down = value;
+            }
+        }
 
         public InputAction(string name)
         {
@@ -81,7 +95,7 @@ namespace UnityEngine.InputSystem
 
         public void Enable() => enabled = true;
 
-        public bool IsPressed() => enabled && pressed;
+        public bool WasPressedThisFrame() => enabled && pressed && pressedAt == Time.time;
     }
 
     public class InputActionReference : Object

@@ -57,6 +57,8 @@ public class JobTests
         Assert.Equal(Play.Find<TutorialStep>("Schritt 2").transform.position, Play.Find<TutorialAgent>().transform.position);
         Play.Act("wait 5");
         Assert.Null(UnityEngine.Object.FindObjectsOfType<PackageScript>().FirstOrDefault());
+        // The step's spoken line is over: the agent is silent while it waits for the button
+        Assert.EndsWith("Agent: Talk False", Play.Screen.Split('\n').Last(l => l.Contains("Agent: Talk")));
 
         Play.Act("press A");
         for (int i = 0; i < 3; i++)

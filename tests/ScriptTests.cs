@@ -24,18 +24,22 @@ public class ScriptTests
     }
 
     [Fact]
-    public void HandVelocityIsTheAverageOfTheLastEightSteps()
+    public void HandVelocityAndTurnAreTheAverageOfTheLastEightSteps()
     {
         Play.Open("interactive");
         XRVelocityInteractor hand = Scenes.Hand.GetComponent<XRVelocityInteractor>();
+        Scenes.Hand.transform.eulerAngles = new Vector3(0, 354, 0);
 
+        // The hand turns one degree a step, across 360
         foreach (float speed in new float[] { 1, 1, 1, 1, 1, 1, 1, 1, 3, 3, 3, 3 })
         {
             Scenes.Hand.transform.position += Vector3.forward * speed * Time.fixedDeltaTime;
+            Scenes.Hand.transform.eulerAngles += new Vector3(0, 1, 0);
             Engine.Step();
         }
 
         Assert.Equal(2, hand.velocity.z, 3);
+        Assert.Equal(50, hand.rotation.y, 0);
     }
 
     [Fact]

@@ -122,13 +122,14 @@ public class RunTutorialController : MonoBehaviour
                     // check if any of these buttons are pressed by repeatedly polling them
                     bool buttonPressed = false;
                     // The selected actions are polled once per frame. The loop ends on the first
-                    // frame any of them is pressed.
+                    // frame any of them is pressed down, so a button still held from an earlier
+                    // step does not count.
                     while (!buttonPressed)
                     {
                         foreach (InputActionReference ia in this.TutorialManager.steps[i].ListenToAction)
                         {
                             // if a button is pressed we proceed
-                            if (ia.action.IsPressed())
+                            if (ia.action.WasPressedThisFrame())
                             {
                                 buttonPressed = true;
                                 break;

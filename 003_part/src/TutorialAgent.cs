@@ -28,11 +28,12 @@ public class TutorialAgent : MonoBehaviour
     {
         transform.position = Vector3.MoveTowards(transform.position, DesiredLocation, Time.deltaTime * MoveSpeed);
 
-        // Every updateStep seconds, loudness is the mean absolute value of sampleDataLength
-        // samples read from the clip's current play position. Above 0.02 the talk animation plays.
+        // While the clip plays, every updateStep seconds, loudness is the mean absolute value of
+        // sampleDataLength samples read from its current play position. Above 0.02 the talk
+        // animation plays.
         currentUpdateTime += Time.deltaTime;
 
-        if (Source.clip != null)
+        if (Source.clip != null && Source.isPlaying)
         {
             
             if (currentUpdateTime >= updateStep)

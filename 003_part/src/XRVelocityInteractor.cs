@@ -4,7 +4,8 @@ using UnityEngine;
 
 
 /// <summary>
-/// Averages the per-physics-step velocity and Euler-angle rate over the last 8 steps.
+/// Averages the per-physics-step velocity and Euler-angle rate over the last 8 steps. Each angle's
+/// rate is the short way round, so a turn across 0/360 degrees counts as a small one.
 /// </summary>
 public class XRVelocityInteractor : MonoBehaviour
 {
@@ -28,10 +29,17 @@ public class XRVelocityInteractor : MonoBehaviour
        SampledRotations.Clear();
    }
    
+   void Start()
+   {
+      this.positionLastFrame = this.gameObject.transform.position;
+      this.rotationLastFrame = this.gameObject.transform.eulerAngles;
+   }
+
    void FixedUpdate()
    {
       SampledVelocities.Add((this.gameObject.transform.position - positionLastFrame) / Time.fixedDeltaTime);
-      SampledRotations.Add((this.gameObject.transform.eulerAngles - rotationLastFrame) / Time.fixedDeltaTime);
+      Vector3 angles = this.gameObject.transform.eulerAngles;
+      SampledRotations.Add(new Vector3(Mathf.DeltaAngle(rotationLastFrame.x, angles.x), Mathf.DeltaAngle(rotationLastFrame.y, angles.y), Mathf.DeltaAngle(rotationLastFrame.z, angles.z)) / Time.fixedDeltaTime);
       
       this.positionLastFrame = this.gameObject.transform.position;
       this.rotationLastFrame = this.gameObject.transform.eulerAngles;
