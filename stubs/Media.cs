@@ -44,16 +44,16 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int frequency;
-        private float[] data;
+        private float[] clipData;
 
         // The clip's length in samples
-        public int samples => data.Length;
+        public int samples => clipData.Length;
 
         // A clip of mono samples, made by the host.
         public AudioClip(string name, float[] samples, int frequency)
         {
             this.name = name;
-            this.data = samples;
+            this.clipData = samples;
             this.frequency = frequency;
         }
 
@@ -61,7 +61,7 @@ namespace UnityEngine
         {
             for (int i = 0; i < data.Length; i++)
             {
-                data[i] = offsetSamples + i < this.data.Length ? this.data[offsetSamples + i] : 0;
+                data[i] = offsetSamples + i < clipData.Length ? clipData[offsetSamples + i] : 0;
             }
             return true;
         }
@@ -72,11 +72,14 @@ namespace UnityEngine
         public AudioClip clip;
         [NonSerialized] private float playedAt = -1;
 
-        // A clip plays once, from Play to its end.
-        public bool isPlaying => playedAt >= 0 && clip != null && (Time.time - playedAt) * clip.frequency < clip.samples;
+        // Samples since Play
+        private float playedSamples => (Time.time - playedAt) * clip.frequency;
 
-        // The play position, in samples since Play; back at 0 when the clip has ended.
-        public int timeSamples => isPlaying ? (int)((Time.time - playedAt) * clip.frequency) : 0;
+        // A clip plays once, from Play to its end.
+        public bool isPlaying => playedAt >= 0 && clip != null && playedSamples < clip.samples;
+
+        // The play position; back at 0 when the clip has ended.
+        public int timeSamples => isPlaying ? (int)playedSamples : 0;
 
         public void Play()
         {

@@ -42,7 +42,7 @@ public class XRVelocityInteractor : MonoBehaviour
       SampledRotations.Add(new Vector3(Mathf.DeltaAngle(rotationLastFrame.x, angles.x), Mathf.DeltaAngle(rotationLastFrame.y, angles.y), Mathf.DeltaAngle(rotationLastFrame.z, angles.z)) / Time.fixedDeltaTime);
       
       this.positionLastFrame = this.gameObject.transform.position;
-      this.rotationLastFrame = this.gameObject.transform.eulerAngles;
+      this.rotationLastFrame = angles;
 
       // Holds at most 8 samples: one is added each step, then the oldest is dropped.
       if (SampledVelocities.Count > PhysicsFramesToSample)
