@@ -46,19 +46,16 @@ public static class IpUtils
 
     public static Adress generateRandomExternalAdress()
     {
-        System.Random r = random;
-        
         uint EXadress = generateRandomExternalIP();
 
         //generate random port 
-        UInt16 port = BitConverter.ToUInt16(BitConverter.GetBytes(r.Next(21, 300)), 0);
+        UInt16 port = (UInt16)random.Next(21, 300);
 
         return new Adress() { IpAdress = EXadress, Port = port };
     }
 
     public static uint generateRandomExternalIP()
     {
-        System.Random r = random;
         //create gateway
         List<string> adresses = new List<string>();
         adresses.Add("172.217.20.109");
@@ -66,9 +63,8 @@ public static class IpUtils
         adresses.Add("208.65.153.238");
 
         // Upper bound 3 is exclusive, so all three entries can be chosen.
-        string gatewayStringAdress = adresses[r.Next(0, 3)];
-        uint EXadress = getUInt32FromIPAdress(gatewayStringAdress);
-        return EXadress;
+        string gatewayStringAdress = adresses[random.Next(0, 3)];
+        return getUInt32FromIPAdress(gatewayStringAdress);
     }
 
     public static string ConvertUIntToString(uint adress)
