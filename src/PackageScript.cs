@@ -125,7 +125,7 @@ public class PackageScript : MonoBehaviour
         walker.enabled = false;
 
         if (rb != null) {
-            rb.velocity = new Vector3(0,0,0);
+            rb.velocity = Vector3.zero;
             rb.position = new Vector3(8, 1.75f, -0.25f);
         }
     }
