@@ -51,13 +51,13 @@ public class PackageScript : MonoBehaviour
     /// Each colour channel is capped at 0.8, so packets never reach full brightness.
     /// </summary>
     private void SetRandomColor() {
-        Renderer g = GetComponent<Renderer> ();
+        Renderer renderer = GetComponent<Renderer> ();
         
         
-        Material[] array = g.materials;
+        Material[] array = renderer.materials;
         array[0].color = new Color(UnityEngine.Random.Range(0.0f, 1.0f) * 0.8f, UnityEngine.Random.Range(0.0f, 1.0f) * 0.8f, UnityEngine.Random.Range(0.0f, 1.0f) * 0.8f);
 
-        g.materials = array;
+        renderer.materials = array;
      }
 
     /// <summary>
@@ -207,13 +207,13 @@ public class PackageScript : MonoBehaviour
             }
 
             // Stays -1 only when no targets are registered.
-            float d = float.PositiveInfinity;
+            float nearestDistance = float.PositiveInfinity;
             int index = -1;
 
             for (int i = 0; i < PossibleThrowTargets.targets.list.Count; i++) {
-               float temp = Vector3.Distance(PossibleThrowTargets.targets.list[i].position, hit.point);
-               if (temp < d) {
-                  d = temp;
+               float distance = Vector3.Distance(PossibleThrowTargets.targets.list[i].position, hit.point);
+               if (distance < nearestDistance) {
+                  nearestDistance = distance;
                   index = i;
                }
             }

@@ -155,10 +155,10 @@ public class Run
 			if (HasMutableParameters)
             {
                 // Random (0) picks one of the three package kinds, 1 to 3, per packet.
-                int randomInt = (int)DifficultyParameter;
-                if (randomInt == 0)
-                    randomInt = UnityEngine.Random.Range(1, 4);
-                switch (randomInt)
+                int difficulty = (int)DifficultyParameter;
+                if (difficulty == 0)
+                    difficulty = UnityEngine.Random.Range(1, 4);
+                switch (difficulty)
                 {
                     case 1:
                         InitializeEasyPackage(CurrentPackage);

@@ -25,17 +25,17 @@ public class SceneTransitionScript : MonoBehaviour
     /// Plays the transition, waits 3 seconds, then loads by build index. Calls made during the wait
     /// are ignored. Both menu entries load index 1 and differ only in StartArguments.mode.
     /// </summary>
-    IEnumerator LoadScene(int v)
+    IEnumerator LoadScene(int buildIndex)
     {
         if (!LoadSceneRoutineRunning)
         {
-            Debug.Log("Loading scene " + v);
+            Debug.Log("Loading scene " + buildIndex);
             LoadSceneRoutineRunning = true;    
             
             Animator.SetTrigger("StartTransition");
             yield return new WaitForSeconds(3f);
             
-            SceneManager.LoadSceneAsync(v, LoadSceneMode.Single);
+            SceneManager.LoadSceneAsync(buildIndex, LoadSceneMode.Single);
             LoadSceneRoutineRunning = false;
         }
 

@@ -38,18 +38,18 @@ public class StudieController : MonoBehaviour
         pipeMiddle.SetActive(false); 
         pipeShort.SetActive(false);
 
-        List<UnityEngine.XR.InputDevice> devices = new List<UnityEngine.XR.InputDevice>();
-        List<UnityEngine.XR.InputDevice> devices2 = new List<UnityEngine.XR.InputDevice>();
+        List<UnityEngine.XR.InputDevice> rightDevices = new List<UnityEngine.XR.InputDevice>();
+        List<UnityEngine.XR.InputDevice> leftDevices = new List<UnityEngine.XR.InputDevice>();
         UnityEngine.XR.InputDeviceCharacteristics rightControllerCharacteristics = UnityEngine.XR.InputDeviceCharacteristics.Right | UnityEngine.XR.InputDeviceCharacteristics.Controller;
         UnityEngine.XR.InputDeviceCharacteristics leftControllerCharacteristics = UnityEngine.XR.InputDeviceCharacteristics.Left | UnityEngine.XR.InputDeviceCharacteristics.Controller;
-        UnityEngine.XR.InputDevices.GetDevicesWithCharacteristics(rightControllerCharacteristics, devices);
-        UnityEngine.XR.InputDevices.GetDevicesWithCharacteristics(leftControllerCharacteristics, devices2);
+        UnityEngine.XR.InputDevices.GetDevicesWithCharacteristics(rightControllerCharacteristics, rightDevices);
+        UnityEngine.XR.InputDevices.GetDevicesWithCharacteristics(leftControllerCharacteristics, leftDevices);
         // If no matching device is found, the controller keeps its default value,
         // TryGetFeatureValue returns false, and the press flag stays false.
-        if (devices.Count > 0)
-            rightController = devices[0];
-        if (devices2.Count > 0)
-            leftController  = devices2[0];
+        if (rightDevices.Count > 0)
+            rightController = rightDevices[0];
+        if (leftDevices.Count > 0)
+            leftController  = leftDevices[0];
     
         
     }
