@@ -196,7 +196,7 @@ public class Study01Script : MonoBehaviour
         run.Packages.Clear();
 
         // Template for the order of the packages and destination ports
-        List<Adress> addresses1 = new List<Adress>
+        List<Adress> serverAdresses = new List<Adress>
         {
             new Adress(IpUtils.getUInt32FromIPAdress("172.217.20.109"), 81), //Google 2 (Maps)
             new Adress(IpUtils.getUInt32FromIPAdress("66.220.149.25"), 21), // Facebook 1 (FTP)
@@ -206,9 +206,9 @@ public class Study01Script : MonoBehaviour
             new Adress(IpUtils.getUInt32FromIPAdress("66.220.149.25"), 250), //Facebook 3 (Mail)
             new Adress(IpUtils.getUInt32FromIPAdress("172.217.20.109"), 21) //Google 1 (Search)
         };
-        // addresses1 holds fixed outside IPs and ports. addresses2 and addresses3 use the run's
-        // own tube IPs, so they depend on Tubes being created by the Run constructor.
-        List<Adress> addresses2 = new List<Adress>
+        // serverAdresses holds fixed outside IPs and ports. clientAdresses and directAdresses use the
+        // run's own tube IPs, so they depend on Tubes being created by the Run constructor.
+        List<Adress> clientAdresses = new List<Adress>
         {
             new Adress(run.Tubes[0].IpAdress, 81), //Google 2 (Maps)
             new Adress(run.Tubes[2].IpAdress, 21), // Facebook 1 (FTP)
@@ -218,7 +218,7 @@ public class Study01Script : MonoBehaviour
             new Adress(run.Tubes[1].IpAdress, 250), //Facebook 3 (Mail)
             new Adress(run.Tubes[2].IpAdress, 20), //Google 1 (Search)
         };
-        List<Adress> addresses3 = new List<Adress>
+        List<Adress> directAdresses = new List<Adress>
         {
             new Adress(run.Tubes[0].IpAdress, 21), //Facebook 1 (FTP)
             new Adress(run.Tubes[1].IpAdress, 21), //Wikipedia 1 (FTP)
@@ -236,37 +236,37 @@ public class Study01Script : MonoBehaviour
             new Adress(run.Tubes[2].IpAdress, 51) //Facebook 2
         };
         //Add packages C -> R
-        run.Packages.Add(new Package(addresses3[0],addresses3[1]));
+        run.Packages.Add(new Package(directAdresses[0],directAdresses[1]));
         // Packages are added in play order, because SpawnNextPackage takes them in sequence. The
         // counts are 2 + 4 + 7 + 3 + 2 + 2 + 1 = 21.
-        run.Packages.Add(new Package(addresses3[2],addresses3[3]));
+        run.Packages.Add(new Package(directAdresses[2],directAdresses[3]));
         //Add round "1": packages R -> C, then C -> R
-        run.Packages.Add(new Package(addresses2[0],addresses1[0]));
-        run.Packages.Add(new Package(addresses2[1],addresses1[1]));
+        run.Packages.Add(new Package(clientAdresses[0],serverAdresses[0]));
+        run.Packages.Add(new Package(clientAdresses[1],serverAdresses[1]));
         // In each round a pair is first sent tube-to-outside and then mirrored back with the same
         // two addresses.
-        run.Packages.Add(new Package(addresses1[0],addresses2[0]));
-        run.Packages.Add(new Package(addresses1[1],addresses2[1]));
+        run.Packages.Add(new Package(serverAdresses[0],clientAdresses[0]));
+        run.Packages.Add(new Package(serverAdresses[1],clientAdresses[1]));
         //Add round 2
-        run.Packages.Add(new Package(addresses2[2],addresses1[2]));
-        run.Packages.Add(new Package(addresses2[3],addresses1[3]));
-        run.Packages.Add(new Package(addresses2[4],addresses1[4]));
-        run.Packages.Add(new Package(addresses2[5],addresses1[5]));
-        run.Packages.Add(new Package(addresses1[2],addresses2[2]));
-        run.Packages.Add(new Package(addresses1[3],addresses2[3]));
-        run.Packages.Add(new Package(addresses2[6],addresses1[6]));
+        run.Packages.Add(new Package(clientAdresses[2],serverAdresses[2]));
+        run.Packages.Add(new Package(clientAdresses[3],serverAdresses[3]));
+        run.Packages.Add(new Package(clientAdresses[4],serverAdresses[4]));
+        run.Packages.Add(new Package(clientAdresses[5],serverAdresses[5]));
+        run.Packages.Add(new Package(serverAdresses[2],clientAdresses[2]));
+        run.Packages.Add(new Package(serverAdresses[3],clientAdresses[3]));
+        run.Packages.Add(new Package(clientAdresses[6],serverAdresses[6]));
         //Add packages C -> R
-        run.Packages.Add(new Package(addresses3[4],addresses3[5]));
-        run.Packages.Add(new Package(addresses3[6],addresses3[7]));
-        run.Packages.Add(new Package(addresses3[8],addresses3[9]));
+        run.Packages.Add(new Package(directAdresses[4],directAdresses[5]));
+        run.Packages.Add(new Package(directAdresses[6],directAdresses[7]));
+        run.Packages.Add(new Package(directAdresses[8],directAdresses[9]));
         //Add round 3
-        run.Packages.Add(new Package(addresses1[4],addresses2[4]));
-        run.Packages.Add(new Package(addresses1[5],addresses2[5]));
+        run.Packages.Add(new Package(serverAdresses[4],clientAdresses[4]));
+        run.Packages.Add(new Package(serverAdresses[5],clientAdresses[5]));
         //Add packages C -> R
-        run.Packages.Add(new Package(addresses3[10],addresses3[11]));
-        run.Packages.Add(new Package(addresses3[12],addresses3[13]));
+        run.Packages.Add(new Package(directAdresses[10],directAdresses[11]));
+        run.Packages.Add(new Package(directAdresses[12],directAdresses[13]));
         //Add round 4
-        run.Packages.Add(new Package(addresses1[6],addresses2[6]));
+        run.Packages.Add(new Package(serverAdresses[6],clientAdresses[6]));
         
         //configure NatBackend
         NatTable.Entries = NatTable.GenerateTableEntries(run.Packages, run.Tubes, run.ExternalAdress);
