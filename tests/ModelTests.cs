@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-// Job 12: the game model as a library, and the rules the jobs rest on.
+// The game model as a library, and the rules the jobs rest on.
 public class ModelTests
 {
     static readonly uint Outside = IpUtils.getUInt32FromIPAdress("66.220.149.25");
